@@ -4,7 +4,6 @@ using MudBlazor;
 using CTMon.Shared.Models;
 using SSHCertificatesClientSide.Services;
 using CTMon.Shared.ViewComponents;
-using SSHManWeb.Shared.Services;
 using QuariVio;
 using Microsoft.AspNetCore.Components.Authorization;
 using System.Security.Claims;

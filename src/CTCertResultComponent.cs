@@ -324,10 +324,10 @@ namespace QuariVio.Components
             builder.AddComponentParameter(53, "Dense", true);
             builder.AddComponentParameter(54, "Label", "Monitor Sub Domains");
             builder.AddComponentParameter(55, "Color", Color.Primary);
-            builder.AddComponentParameter(56, "Checked", _domainRequest.MonitorSubDomains);
+            builder.AddComponentParameter(56, "Value", _domainRequest.MonitorSubDomains);
             // The checkbox writes straight into the pending request, so SendCreateReqToServer
             // sends its current value.
-            builder.AddComponentParameter(57, "CheckedChanged", EventCallback.Factory.Create<bool>(this, new Action<bool>(value => _domainRequest.MonitorSubDomains = value)));
+            builder.AddComponentParameter(57, "ValueChanged", EventCallback.Factory.Create<bool>(this, new Action<bool>(value => _domainRequest.MonitorSubDomains = value)));
             builder.CloseComponent();
             builder.CloseElement();
             builder.AddMarkupContent(58, "\n                            ");

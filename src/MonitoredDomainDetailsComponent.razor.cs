@@ -324,8 +324,8 @@ namespace QuariVio.Components
                 builder.AddComponentParameter(56, "Style", "color: black !important;");
                 builder.AddComponentParameter(57, "Color", Color.Primary);
                 builder.AddComponentParameter(58, "Label", "Monitor Sub Domains");
-                builder.AddComponentParameter(59, "Checked", Domain.MonitorSubDomains);
-                builder.AddComponentParameter(60, "CheckedChanged", EventCallback.Factory.Create<bool>(this, value => Domain.MonitorSubDomains = value));
+                builder.AddComponentParameter(59, "Value", Domain.MonitorSubDomains);
+                builder.AddComponentParameter(60, "ValueChanged", EventCallback.Factory.Create<bool>(this, value => Domain.MonitorSubDomains = value));
                 builder.CloseComponent();
                 builder.CloseElement();
                 builder.CloseElement();

@@ -1,0 +1,110 @@
+using System.Text.Json;
+using QuariVio.Components;
+using SSHManWeb.Shared.Models;
+
+namespace QuariVio.Tests
+{
+    public class OwnersTests : ComponentTestBase
+    {
+        private static readonly AADObjectModel[] Directory =
+        {
+            new AADObjectModel { ObjectId = "u1", ObjectType = "User", FriendlyName = "Ops Lead" },
+            new AADObjectModel { ObjectId = "g1", ObjectType = "Group", FriendlyName = "DevOps Team" },
+            new AADObjectModel { ObjectId = "g2", ObjectType = "Group", FriendlyName = "Security" }
+        };
+
+        private IRenderedComponent<OwnersComponent> RenderOwners(List<AADObjectModel> owners, bool isEdit = true, bool allObjects = false)
+        {
+            Render<MudBlazor.MudPopoverProvider>();
+            return Render<OwnersComponent>(ps => ps.Add(p => p.Owners, owners).Add(p => p.IsEdit, isEdit).Add(p => p.AllObjects, allObjects).Add(p => p.TooltipText, "Who is told"));
+        }
+
+        [Fact]
+        public void Owners_SearchNarrowsToMatchingNamesAndAPickAddsTheOwner()
+        {
+            Backend.Answer("/api/Graph/SearchUsersAndGroups?search=ops", JsonSerializer.Serialize(Directory));
+            var owners = new List<AADObjectModel>();
+            var cut = RenderOwners(owners);
+
+            cut.Find("input").Input("ops");
+            cut.WaitForAssertion(() => Assert.Equal(new[] { "Ops Lead (u1)", "DevOps Team (g1)" }, cut.FindAll("li").Select(l => l.TextContent.Trim())));
+            cut.FindAll("li")[1].Click();
+
+            Assert.Equal("g1", owners.Single().ObjectId);
+            Assert.Equal("DevOps Team", cut.Find("tbody td").TextContent);
+        }
+
+        [Fact]
+        public void Owners_AllObjectsSearchesEverything()
+        {
+            var cut = RenderOwners(new List<AADObjectModel>(), allObjects: true);
+
+            cut.Find("input").Input("a b");
+
+            cut.WaitForAssertion(() => Assert.Equal("/api/Graph/SearchAllObjects?search=a%20b", Backend.Requests.Single().Path));
+        }
+
+        [Fact]
+        public void Owners_TheSameIdAgainWarnsAndDeleteRemoves()
+        {
+            Backend.Answer("/api/Graph/SearchUsersAndGroups?search=sec", JsonSerializer.Serialize(Directory));
+            var owners = new List<AADObjectModel> { new AADObjectModel { ObjectId = "G2", FriendlyName = "Security" } };
+            var cut = RenderOwners(owners);
+
+            cut.Find("input").Input("sec");
+            cut.WaitForAssertion(() => cut.Find("li").Click());
+            Assert.Equal(new[] { "Owner already added" }, Snackbars);
+            Assert.Single(owners);
+
+            cut.Find("tbody button").Click();
+            Assert.Empty(owners);
+            Assert.Equal("Please add at least one owner", cut.Find("h4").TextContent);
+        }
+
+        [Fact]
+        public void Owners_ReadOnlyViewHasNoPickerOrDelete()
+        {
+            var cut = RenderOwners(new List<AADObjectModel> { new AADObjectModel { ObjectId = "u1", FriendlyName = "Ops Lead" } }, isEdit: false);
+
+            Assert.Empty(cut.FindAll("input"));
+            Assert.Empty(cut.FindAll("button"));
+            Assert.Equal(3, cut.FindAll("th").Count);
+        }
+
+        private IRenderedComponent<DumbOwnersComponent> RenderDumbOwners(List<AADObjectModel> owners, bool isEdit = true)
+        {
+            Render<MudBlazor.MudPopoverProvider>();
+            return Render<DumbOwnersComponent>(ps => ps.Add(p => p.Owners, owners).Add(p => p.IsEdit, isEdit)
+                .Add(p => p.DropDownTitle, "Object type").Add(p => p.DropDownOptions, new List<string> { "User", "Group" }));
+        }
+
+        [Fact]
+        public void DumbOwners_AddsByIdAndWarnsOnTheSameIdInAnyCase()
+        {
+            var owners = new List<AADObjectModel>();
+            var cut = RenderDumbOwners(owners);
+            Assert.Equal("Please add at least one owner", cut.Find("h4").TextContent);
+
+            cut.Find("#DomainID").Change("AbC");
+            cut.FindAll("button").First(b => b.TextContent == "Add").Click();
+            Assert.Equal(("AbC", "User"), (owners.Single().ObjectId, owners.Single().ObjectType));
+
+            cut.Find("#DomainID").Change("abc");
+            cut.FindAll("button").First(b => b.TextContent == "Add").Click();
+            Assert.Single(owners);
+            Assert.Equal(new[] { "Owner already added" }, Snackbars);
+
+            cut.Find("tbody button").Click();
+            Assert.Empty(owners);
+        }
+
+        [Fact]
+        public void DumbOwners_ReadOnlyViewHasNoForm()
+        {
+            var cut = RenderDumbOwners(new List<AADObjectModel> { new AADObjectModel { ObjectId = "u1" } }, isEdit: false);
+
+            Assert.Empty(cut.FindAll("input"));
+            Assert.Empty(cut.FindAll("button"));
+        }
+    }
+}
