@@ -34,12 +34,6 @@ namespace QuariVio.Components
                 _indent.Add(indent);
             }
         }
-        protected override void OnParametersSet()
-        {
-            // Reverses the list in place, so the caller's list is reordered too. Each call flips
-            // the order again.
-            Certificate.CAs.Reverse();
-        }
 
         protected override void BuildRenderTree(RenderTreeBuilder __builder)
         {
@@ -77,14 +71,15 @@ namespace QuariVio.Components
                 __builder.AddMarkupContent(25, " <br>");
             }
             __builder.AddMarkupContent(26, "<h6 style=\"margin-top:10px\">CAs</h6>");
-            // Each CA's position in the list selects its indent, so the first entry is flush left
-            // and later ones step right by 10px.
+            // The chain is shown reversed, read from the end of the caller's list without
+            // reordering it, so every render shows the same order. Each row's position selects
+            // its indent, so the first row is flush left and later ones step right by 10px.
             for (int i=0;i<Certificate.CAs.Count;i++)
             {
                 __builder.OpenElement(27, "div");
                 __builder.AddAttribute(28, "style", "margin-left:"+_indent[i]);
                 __builder.AddMarkupContent(29, "<i style=\"margin-left:5px;\" class=\"fas fa-sitemap\"></i> ");
-                __builder.AddContent(30, Certificate.CAs[i].Name);
+                __builder.AddContent(30, Certificate.CAs[Certificate.CAs.Count - 1 - i].Name);
                 __builder.AddMarkupContent(31, " <br>");
                 __builder.CloseElement();
             }
