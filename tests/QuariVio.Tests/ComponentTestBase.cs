@@ -45,7 +45,12 @@ namespace QuariVio.Tests
             protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
             {
                 Requests.Add((request.RequestUri.PathAndQuery, request.Content == null ? null : await request.Content.ReadAsStringAsync(cancellationToken)));
-                return Answers.TryGetValue(request.RequestUri.PathAndQuery, out var answer)
+                // A null body stands for a call that never reaches the server.
+                if (Answers.TryGetValue(request.RequestUri.PathAndQuery, out var answer) && answer.Body == null)
+                {
+                    throw new HttpRequestException("Connection refused");
+                }
+                return Answers.ContainsKey(request.RequestUri.PathAndQuery)
                     ? new HttpResponseMessage(answer.Status) { Content = new StringContent(answer.Body) }
                     : new HttpResponseMessage(HttpStatusCode.NotFound);
             }

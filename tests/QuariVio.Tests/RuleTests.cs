@@ -59,13 +59,15 @@ namespace QuariVio.Tests
         public async Task Backend_AFailedStatusOrAnExceptionGivesSuccessFalse()
         {
             Backend.Answer("/api/down", "oops", HttpStatusCode.ServiceUnavailable);
+            Backend.Answer("/api/unreachable", null);
             var service = Services.GetService(typeof(HTTPClientBackendService)) as HTTPClientBackendService;
 
             var failed = await service.CallGetApiAsync("http://localhost/api/down");
-            var thrown = await service.PostToBackend("not a url", "{}");
+            var thrown = await service.PostToBackend("http://localhost/api/unreachable", "{}");
 
             Assert.Equal((false, "503 Service Unavailable"), (failed.Success, failed.Message));
             Assert.False(thrown.Success);
+            Assert.Equal("Connection refused", thrown.Message);
             Assert.Empty(await (Services.GetService(typeof(IGraphHTTPClientService)) as IGraphHTTPClientService).SearchUsersAndGroups("x"));
         }
 
