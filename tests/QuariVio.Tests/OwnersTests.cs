@@ -30,8 +30,8 @@ namespace QuariVio.Tests
             cut.WaitForAssertion(() => Assert.Equal(new[] { "Ops Lead (u1)", "DevOps Team (g1)" }, cut.FindAll("li").Select(l => l.TextContent.Trim())));
             cut.FindAll("li")[1].Click();
 
+            cut.WaitForAssertion(() => Assert.Equal("DevOps Team", cut.Find("tbody td").TextContent));
             Assert.Equal("g1", owners.Single().ObjectId);
-            Assert.Equal("DevOps Team", cut.Find("tbody td").TextContent);
         }
 
         [Fact]
@@ -53,7 +53,7 @@ namespace QuariVio.Tests
 
             cut.Find("input").Input("sec");
             cut.WaitForAssertion(() => cut.Find("li").Click());
-            Assert.Equal(new[] { "Owner already added" }, Snackbars);
+            cut.WaitForAssertion(() => Assert.Equal(new[] { "Owner already added" }, Snackbars));
             Assert.Single(owners);
 
             cut.Find("tbody button").Click();
