@@ -1,6 +1,7 @@
 using System.Net;
 using System.Text.Json;
 using CTMon.Shared.Models;
+using Microsoft.AspNetCore.Components.Web;
 using QuariVio.Components;
 using SSHManWeb.Shared.Models;
 
@@ -25,7 +26,7 @@ namespace QuariVio.Tests
         }
 
         [Fact]
-        public void Details_ShowTheDomainOwnersAndVulnerabilities()
+        public async Task Details_ShowTheDomainOwnersAndVulnerabilities()
         {
             var cut = RenderDetails(Domain());
 
@@ -35,38 +36,39 @@ namespace QuariVio.Tests
             Assert.Contains("Weak signature", cut.FindComponent<VulnerabilityComponent>().Markup);
             Assert.DoesNotContain(cut.FindAll("button"), b => b.TextContent.Contains("Save Changes"));
 
-            cut.FindAll("button").First(b => b.TextContent.Contains("All Domains")).Click();
+            await cut.FindAll("button").First(b => b.TextContent.Contains("All Domains")).ClickAsync(new MouseEventArgs());
             Assert.Equal(new[] { false }, _backReports);
         }
 
         [Fact]
-        public void Details_AnOwnerEditIsValidatedSavedAndGoesBackAskingForARefresh()
+        public async Task Details_AnOwnerEditIsValidatedSavedAndGoesBackAskingForARefresh()
         {
             Backend.Answer("/api/Domains/EditMonitorDomain", JsonSerializer.Serialize(new APIResultModel(true, "saved")));
             var domain = Domain();
             var cut = RenderDetails(domain);
 
-            cut.Find("tbody button").Click();
-            cut.FindAll("button").First(b => b.TextContent.Contains("Save Changes")).Click();
+            await cut.Find("tbody button").ClickAsync(new MouseEventArgs());
+            await cut.FindAll("button").First(b => b.TextContent.Contains("Save Changes")).ClickAsync(new MouseEventArgs());
             Assert.Equal(new[] { "Please add at least one owner" }, Snackbars);
             Assert.Empty(Backend.Requests);
 
             domain.Owners.Add(new AADObjectModel { ObjectId = "g1", FriendlyName = "DevOps" });
-            cut.FindAll("button").First(b => b.TextContent.Contains("Save Changes")).Click();
+            await cut.FindAll("button").First(b => b.TextContent.Contains("Save Changes")).ClickAsync(new MouseEventArgs());
             Assert.Equal("g1", JsonSerializer.Deserialize<MonitoredDomainDetailsModel>(Backend.Requests.Single().Body).Owners.Single().ObjectId);
             Assert.Equal(new[] { true }, _backReports);
         }
 
         [Fact]
-        public void Details_TrashAsksToConfirmThenStopsMonitoring()
+        public async Task Details_TrashAsksToConfirmThenStopsMonitoring()
         {
             Backend.Answer("/api/Domains/StopMonitorDomain", JsonSerializer.Serialize(new APIResultModel(true, "stopped")));
             var dialogs = Render<MudBlazor.MudDialogProvider>();
             var cut = RenderDetails(Domain());
 
+            // The trash click waits on the dialog's result, so it is not awaited here.
             cut.Find("button.float-right").Click();
             dialogs.WaitForAssertion(() => Assert.Contains("stop monitoring shop.example.com and its sub domains?", dialogs.Markup));
-            dialogs.FindAll("button").First(b => b.TextContent.Trim() == "Cancel").Click();
+            await dialogs.FindAll("button").First(b => b.TextContent.Trim() == "Cancel").ClickAsync(new MouseEventArgs());
             Assert.Empty(Backend.Requests);
 
             cut.Find("button.float-right").Click();
@@ -77,18 +79,18 @@ namespace QuariVio.Tests
         }
 
         [Fact]
-        public void Details_ServerErrorsAskToTryAgainAndBadRepliesGoToTelemetry()
+        public async Task Details_ServerErrorsAskToTryAgainAndBadRepliesGoToTelemetry()
         {
             Backend.Answer("/api/Domains/EditMonitorDomain", "null");
             var cut = RenderDetails(Domain());
-            cut.Find("tbody button").Click();
+            await cut.Find("tbody button").ClickAsync(new MouseEventArgs());
             Domain().Owners.ForEach(cut.Instance.Domain.Owners.Add);
 
-            cut.FindAll("button").First(b => b.TextContent.Contains("Save Changes")).Click();
+            await cut.FindAll("button").First(b => b.TextContent.Contains("Save Changes")).ClickAsync(new MouseEventArgs());
             Assert.Equal("response is null", Telemetry.Single().Exception.Message);
 
             Backend.Answer("/api/Domains/EditMonitorDomain", "", HttpStatusCode.BadGateway);
-            cut.FindAll("button").First(b => b.TextContent.Contains("Save Changes")).Click();
+            await cut.FindAll("button").First(b => b.TextContent.Contains("Save Changes")).ClickAsync(new MouseEventArgs());
             Assert.Equal(2, Backend.Requests.Count);
             Assert.Single(Telemetry);
             Assert.Equal(new[] { "Error contacting server, please try again" }, Snackbars);

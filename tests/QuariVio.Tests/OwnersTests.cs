@@ -1,4 +1,6 @@
 using System.Text.Json;
+using Microsoft.AspNetCore.Components.Web;
+using Microsoft.AspNetCore.Components;
 using QuariVio.Components;
 using SSHManWeb.Shared.Models;
 
@@ -20,43 +22,43 @@ namespace QuariVio.Tests
         }
 
         [Fact]
-        public void Owners_SearchNarrowsToMatchingNamesAndAPickAddsTheOwner()
+        public async Task Owners_SearchNarrowsToMatchingNamesAndAPickAddsTheOwner()
         {
             Backend.Answer("/api/Graph/SearchUsersAndGroups?search=ops", JsonSerializer.Serialize(Directory));
             var owners = new List<AADObjectModel>();
             var cut = RenderOwners(owners);
 
-            cut.Find("input").Input("ops");
+            await cut.Find("input").InputAsync(new ChangeEventArgs { Value = "ops" });
             cut.WaitForAssertion(() => Assert.Equal(new[] { "Ops Lead (u1)", "DevOps Team (g1)" }, cut.FindAll("li").Select(l => l.TextContent.Trim())));
-            cut.FindAll("li")[1].Click();
+            await cut.FindAll("li")[1].ClickAsync(new MouseEventArgs());
 
             cut.WaitForAssertion(() => Assert.Equal("DevOps Team", cut.Find("tbody td").TextContent));
             Assert.Equal("g1", owners.Single().ObjectId);
         }
 
         [Fact]
-        public void Owners_AllObjectsSearchesEverything()
+        public async Task Owners_AllObjectsSearchesEverything()
         {
             var cut = RenderOwners(new List<AADObjectModel>(), allObjects: true);
 
-            cut.Find("input").Input("a b");
+            await cut.Find("input").InputAsync(new ChangeEventArgs { Value = "a b" });
 
             cut.WaitForAssertion(() => Assert.Equal("/api/Graph/SearchAllObjects?search=a%20b", Backend.Requests.Single().Path));
         }
 
         [Fact]
-        public void Owners_TheSameIdAgainWarnsAndDeleteRemoves()
+        public async Task Owners_TheSameIdAgainWarnsAndDeleteRemoves()
         {
             Backend.Answer("/api/Graph/SearchUsersAndGroups?search=sec", JsonSerializer.Serialize(Directory));
             var owners = new List<AADObjectModel> { new AADObjectModel { ObjectId = "G2", FriendlyName = "Security" } };
             var cut = RenderOwners(owners);
 
-            cut.Find("input").Input("sec");
+            await cut.Find("input").InputAsync(new ChangeEventArgs { Value = "sec" });
             cut.WaitForAssertion(() => cut.Find("li").Click());
             cut.WaitForAssertion(() => Assert.Equal(new[] { "Owner already added" }, Snackbars));
             Assert.Single(owners);
 
-            cut.Find("tbody button").Click();
+            await cut.Find("tbody button").ClickAsync(new MouseEventArgs());
             Assert.Empty(owners);
             Assert.Equal("Please add at least one owner", cut.Find("h4").TextContent);
         }
@@ -79,22 +81,22 @@ namespace QuariVio.Tests
         }
 
         [Fact]
-        public void DumbOwners_AddsByIdAndWarnsOnTheSameIdInAnyCase()
+        public async Task DumbOwners_AddsByIdAndWarnsOnTheSameIdInAnyCase()
         {
             var owners = new List<AADObjectModel>();
             var cut = RenderDumbOwners(owners);
             Assert.Equal("Please add at least one owner", cut.Find("h4").TextContent);
 
-            cut.Find("#DomainID").Change("AbC");
-            cut.FindAll("button").First(b => b.TextContent == "Add").Click();
+            await cut.Find("#DomainID").ChangeAsync(new ChangeEventArgs { Value = "AbC" });
+            await cut.FindAll("button").First(b => b.TextContent == "Add").ClickAsync(new MouseEventArgs());
             Assert.Equal(("AbC", "User"), (owners.Single().ObjectId, owners.Single().ObjectType));
 
-            cut.Find("#DomainID").Change("abc");
-            cut.FindAll("button").First(b => b.TextContent == "Add").Click();
+            await cut.Find("#DomainID").ChangeAsync(new ChangeEventArgs { Value = "abc" });
+            await cut.FindAll("button").First(b => b.TextContent == "Add").ClickAsync(new MouseEventArgs());
             Assert.Single(owners);
             Assert.Equal(new[] { "Owner already added" }, Snackbars);
 
-            cut.Find("tbody button").Click();
+            await cut.Find("tbody button").ClickAsync(new MouseEventArgs());
             Assert.Empty(owners);
         }
 

@@ -2,6 +2,7 @@ using System.Net;
 using System.Text.Json;
 using AngleSharp.Dom;
 using Microsoft.AspNetCore.Components.Web;
+using Microsoft.AspNetCore.Components;
 using QuariVio.Components;
 using SSHManWeb.Shared.Models;
 
@@ -12,21 +13,21 @@ namespace QuariVio.Tests
         private static string Result(bool success, string message) => JsonSerializer.Serialize(new APIResultModel(success, message));
 
         [Fact]
-        public void CreatePlan_PostsThePlanAndShowsTheServersMessage()
+        public async Task CreatePlan_PostsThePlanAndShowsTheServersMessage()
         {
             Backend.Answer("/api/PlanAdmin/SetStripePlan", Result(true, "Plan Gold saved"));
             var cut = Render<CreatePlanComponent>();
-            cut.Find("#planID").Change("price_gold");
-            cut.Find("#name").Change("Gold");
+            await cut.Find("#planID").ChangeAsync(new ChangeEventArgs { Value = "price_gold" });
+            await cut.Find("#name").ChangeAsync(new ChangeEventArgs { Value = "Gold" });
             var feature = cut.Find("input[placeholder='Enter Feature']");
-            feature.Change("   ");
-            cut.FindAll("button").First(b => b.TextContent == "Add Feature").Click();
-            feature.Change("Alerts");
-            cut.FindAll("button").First(b => b.TextContent == "Add Feature").Click();
-            cut.Find("input[placeholder='Enter Price']").Change("$5");
-            cut.FindAll("button").First(b => b.TextContent == "Add Price").Click();
+            await feature.ChangeAsync(new ChangeEventArgs { Value = "   " });
+            await cut.FindAll("button").First(b => b.TextContent == "Add Feature").ClickAsync(new MouseEventArgs());
+            await feature.ChangeAsync(new ChangeEventArgs { Value = "Alerts" });
+            await cut.FindAll("button").First(b => b.TextContent == "Add Feature").ClickAsync(new MouseEventArgs());
+            await cut.Find("input[placeholder='Enter Price']").ChangeAsync(new ChangeEventArgs { Value = "$5" });
+            await cut.FindAll("button").First(b => b.TextContent == "Add Price").ClickAsync(new MouseEventArgs());
 
-            cut.FindAll("button").First(b => b.TextContent == "Create Plan").Click();
+            await cut.FindAll("button").First(b => b.TextContent == "Create Plan").ClickAsync(new MouseEventArgs());
 
             var sent = JsonSerializer.Deserialize<PlanModel>(Backend.Requests.Single().Body);
             Assert.Equal(("price_gold", "Gold"), (sent.PlanID, sent.PlanName));
@@ -36,12 +37,12 @@ namespace QuariVio.Tests
         }
 
         [Fact]
-        public void CreatePlan_AzureGoesToSetAzurePlan_AndABadReplyGoesToTelemetry()
+        public async Task CreatePlan_AzureGoesToSetAzurePlan_AndABadReplyGoesToTelemetry()
         {
             Backend.Answer("/api/PlanAdmin/SetAzurePlan", "not json");
             var cut = Render<CreatePlanComponent>(ps => ps.Add(p => p.IsAzure, true));
 
-            cut.FindAll("button").First(b => b.TextContent == "Create Plan").Click();
+            await cut.FindAll("button").First(b => b.TextContent == "Create Plan").ClickAsync(new MouseEventArgs());
 
             Assert.Equal("/api/PlanAdmin/SetAzurePlan", Backend.Requests.Single().Path);
             Assert.Equal(new[] { "Error contacting server." }, Snackbars);
@@ -49,26 +50,26 @@ namespace QuariVio.Tests
         }
 
         [Fact]
-        public void CreatePlan_AFailedPostShowsItsMessage()
+        public async Task CreatePlan_AFailedPostShowsItsMessage()
         {
             Backend.Answer("/api/PlanAdmin/SetStripePlan", "", HttpStatusCode.InternalServerError);
             var cut = Render<CreatePlanComponent>();
 
-            cut.FindAll("button").First(b => b.TextContent == "Create Plan").Click();
+            await cut.FindAll("button").First(b => b.TextContent == "Create Plan").ClickAsync(new MouseEventArgs());
 
             Assert.Equal(new[] { "500 Internal Server Error" }, Snackbars);
         }
 
         [Fact]
-        public void EditPlan_PostsToPapiAdminAndShowsAnInnerFailureAsAnError()
+        public async Task EditPlan_PostsToPapiAdminAndShowsAnInnerFailureAsAnError()
         {
             Backend.Answer("/api/PapiAdmin/SetStripePlan", Result(false, "Unknown plan"));
             var plan = new PlanModel { PlanID = "price_basic", PlanName = "Basic", PlanFeatures = { "Alerts", "Reports" } };
             var cut = Render<EditPlanComponent>(ps => ps.Add(p => p.PlanToEdit, plan));
 
-            cut.FindAll("tbody button")[0].Click();
-            cut.Find("#description").Change("Small estates");
-            cut.FindAll("button").First(b => b.TextContent == "Update Plan").Click();
+            await cut.FindAll("tbody button")[0].ClickAsync(new MouseEventArgs());
+            await cut.Find("#description").ChangeAsync(new ChangeEventArgs { Value = "Small estates" });
+            await cut.FindAll("button").First(b => b.TextContent == "Update Plan").ClickAsync(new MouseEventArgs());
 
             var sent = JsonSerializer.Deserialize<PlanModel>(Backend.Requests.Single().Body);
             Assert.Equal(new[] { "Reports" }, sent.PlanFeatures);
@@ -79,12 +80,12 @@ namespace QuariVio.Tests
         }
 
         [Fact]
-        public void EditPlan_AzurePostsToSetAzurePlan()
+        public async Task EditPlan_AzurePostsToSetAzurePlan()
         {
             Backend.Answer("/api/PapiAdmin/SetAzurePlan", Result(true, "saved"));
             var cut = Render<EditPlanComponent>(ps => ps.Add(p => p.PlanToEdit, new PlanModel { PlanName = "Basic" }).Add(p => p.IsAzure, true));
 
-            cut.FindAll("button").First(b => b.TextContent == "Update Plan").Click();
+            await cut.FindAll("button").First(b => b.TextContent == "Update Plan").ClickAsync(new MouseEventArgs());
 
             Assert.Equal("/api/PapiAdmin/SetAzurePlan", Backend.Requests.Single().Path);
         }
@@ -112,13 +113,13 @@ namespace QuariVio.Tests
             var cut = RenderSignUp(request, p => paid = p);
 
             cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll("button").Count(b => b.TextContent == "Select Plan")));
-            cut.FindAll("button").Where(b => b.TextContent == "Select Plan").Last().Click();
+            await cut.FindAll("button").Where(b => b.TextContent == "Select Plan").Last().ClickAsync(new MouseEventArgs());
             Assert.Equal("price_pro", request.Price);
             Assert.Contains("Selected Plan", cut.FindAll("button").Last().TextContent);
             JSInterop.VerifyInvoke("Initiate");
 
-            cut.Find("#CardholderName").Change("Ana Lee");
-            cut.Find("#billing-email").Change("ana@example.com");
+            await cut.Find("#CardholderName").ChangeAsync(new ChangeEventArgs { Value = "Ana Lee" });
+            await cut.Find("#billing-email").ChangeAsync(new ChangeEventArgs { Value = "ana@example.com" });
             await cut.InvokeAsync(cut.Instance.ProcessPaymentAsync);
             var invocation = JSInterop.VerifyInvoke("createPaymentMethodServer");
             Assert.Equal(new object[] { "ana@example.com", "Ana Lee" }, invocation.Arguments.Skip(1));
@@ -129,26 +130,26 @@ namespace QuariVio.Tests
         }
 
         [Fact]
-        public void SelectPlan_BillingFormChecksNameAndEmail()
+        public async Task SelectPlan_BillingFormChecksNameAndEmail()
         {
             Backend.Answer("/api/SignUp/GetStripePlans", "[]");
             var cut = RenderSignUp(new StripeBillingRequest());
 
-            cut.Find("#billing-email").Change("not an email");
-            cut.Find("#CardholderName").Change("");
+            await cut.Find("#billing-email").ChangeAsync(new ChangeEventArgs { Value = "not an email" });
+            await cut.Find("#CardholderName").ChangeAsync(new ChangeEventArgs { Value = "" });
 
             Assert.Equal(2, cut.FindAll(".validation-message").Count);
         }
 
         [Fact]
-        public void SelectPlan_NoPlansOrAFailedCallShowTheErrorAndRetry()
+        public async Task SelectPlan_NoPlansOrAFailedCallShowTheErrorAndRetry()
         {
             Backend.Answer("/api/SignUp/GetStripePlans", "[]");
             var cut = RenderSignUp(new StripeBillingRequest());
             cut.WaitForAssertion(() => Assert.Equal("Error getting available plans please try again.", cut.Find("h3").TextContent));
 
             Backend.Answers.Clear();
-            cut.FindAll("button").First(b => b.TextContent.Trim() == "Retry").Click();
+            await cut.FindAll("button").First(b => b.TextContent.Trim() == "Retry").ClickAsync(new MouseEventArgs());
             cut.WaitForAssertion(() => Assert.Equal("Error contacting server please try again.", cut.Find("h3").TextContent));
         }
 

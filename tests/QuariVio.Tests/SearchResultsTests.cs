@@ -1,5 +1,7 @@
 using System.Text.Json;
 using CTMon.Shared.Models;
+using Microsoft.AspNetCore.Components.Web;
+using Microsoft.AspNetCore.Components;
 using QuariVio.Components;
 using SSHManWeb.Shared.Models;
 
@@ -71,52 +73,52 @@ namespace QuariVio.Tests
         }
 
         [Fact]
-        public void SearchResults_MonitorDomainFormIsValidatedThenRaised()
+        public async Task SearchResults_MonitorDomainFormIsValidatedThenRaised()
         {
             DomainMonitoringRequestModel raised = null;
             var cut = RenderResults(Search(1), requested: r => raised = r);
             // Domains are sorted by name, descending.
-            cut.FindAll("button").First(b => b.TextContent.Trim() == "Monitor Domain").Click();
+            await cut.FindAll("button").First(b => b.TextContent.Trim() == "Monitor Domain").ClickAsync(new MouseEventArgs());
             Assert.Equal("mail.example.com", cut.Find("#domainName").GetAttribute("value"));
 
-            cut.FindAll("button").First(b => b.TextContent.Trim() == "Monitor Domain").Click();
+            await cut.FindAll("button").First(b => b.TextContent.Trim() == "Monitor Domain").ClickAsync(new MouseEventArgs());
             Assert.Null(raised);
             Assert.Equal(new[] { "Please add at least one owner" }, Snackbars);
 
             cut.FindComponent<OwnersComponent>().Instance.Owners.Add(new AADObjectModel { ObjectId = "1", FriendlyName = "Ops" });
-            cut.Find("input[type='checkbox']").Change(true);
-            cut.FindAll("button").First(b => b.TextContent.Trim() == "Monitor Domain").Click();
+            await cut.Find("input[type='checkbox']").ChangeAsync(new ChangeEventArgs { Value = true });
+            await cut.FindAll("button").First(b => b.TextContent.Trim() == "Monitor Domain").ClickAsync(new MouseEventArgs());
             Assert.Equal(("mail.example.com", true, 1), (raised.Domain, raised.MonitorSubDomains, raised.Owners.Count));
         }
 
         [Fact]
-        public void SearchResults_StopAndMonitorAllRaiseForTheFirstDomain()
+        public async Task SearchResults_StopAndMonitorAllRaiseForTheFirstDomain()
         {
             var stops = new List<DomainMonitoringRequestModel>();
             var info = Search(1);
             var cut = RenderResults(info, stopped: stops.Add);
-            cut.FindAll("button").First(b => b.TextContent.Trim() == "Stop Monitoring").Click();
+            await cut.FindAll("button").First(b => b.TextContent.Trim() == "Stop Monitoring").ClickAsync(new MouseEventArgs());
             Assert.Equal(("shop.example.com", false), (stops[0].Domain, stops[0].MonitorSubDomains));
 
-            cut.FindAll("button").First(b => b.TextContent.Trim() == "Monitor All Domains").Click();
+            await cut.FindAll("button").First(b => b.TextContent.Trim() == "Monitor All Domains").ClickAsync(new MouseEventArgs());
             Assert.Equal("example.com", cut.Find("#domainName").GetAttribute("value"));
 
             info.SubDomainsMonitored = true;
             cut = RenderResults(info, stopped: stops.Add);
-            cut.FindAll("button").First(b => b.TextContent.Trim() == "Stop Monitoring Sub Domains").Click();
+            await cut.FindAll("button").First(b => b.TextContent.Trim() == "Stop Monitoring Sub Domains").ClickAsync(new MouseEventArgs());
             Assert.Equal(("example.com", true), (stops[1].Domain, stops[1].MonitorSubDomains));
         }
 
         [Fact]
-        public void SearchResults_GetMoreCertsNearTheLastPageThenDownload()
+        public async Task SearchResults_GetMoreCertsNearTheLastPageThenDownload()
         {
             var info = Search(15);
             var cut = RenderResults(info, more: i => { i.Certificates.AddRange(Enumerable.Range(15, 10).Select(Cert)); i.CertsIndex = 3; });
 
-            cut.FindAll("button").First(b => b.TextContent.Trim() == "Get More Certificates").Click();
+            await cut.FindAll("button").First(b => b.TextContent.Trim() == "Get More Certificates").ClickAsync(new MouseEventArgs());
             Assert.Equal(25, info.Certificates.Count);
 
-            cut.FindAll("button").First(b => b.TextContent.Contains("Download Certificates")).Click();
+            await cut.FindAll("button").First(b => b.TextContent.Contains("Download Certificates")).ClickAsync(new MouseEventArgs());
             var saved = JSInterop.VerifyInvoke("saveAsFile");
             Assert.Equal("DomainCertificates.csv", saved.Arguments[0]);
             Assert.StartsWith("SubjectName,NotBefore", System.Text.Encoding.UTF8.GetString(Convert.FromBase64String((string)saved.Arguments[1])));
