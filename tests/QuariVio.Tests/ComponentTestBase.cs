@@ -1,6 +1,8 @@
 using System.Net;
 using BlazorApplicationInsights.Interfaces;
 using BlazorApplicationInsights.Models;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.DependencyInjection;
 using MudBlazor;
 using MudBlazor.Services;
@@ -32,6 +34,9 @@ namespace QuariVio.Tests
         Task IAsyncLifetime.InitializeAsync() => Task.CompletedTask;
 
         Task IAsyncLifetime.DisposeAsync() => DisposeAsync().AsTask();
+
+        protected static Task ClickButtonAsync<TComponent>(IRenderedComponent<TComponent> cut, string text) where TComponent : IComponent =>
+            cut.FindAll("button").First(b => b.TextContent.Trim() == text).ClickAsync(new MouseEventArgs());
 
         protected List<string> Snackbars => Services.GetRequiredService<ISnackbar>().ShownSnackbars.Select(s => s.Message).ToList();
 

@@ -36,7 +36,7 @@ namespace QuariVio.Tests
             Assert.Contains("Weak signature", cut.FindComponent<VulnerabilityComponent>().Markup);
             Assert.DoesNotContain(cut.FindAll("button"), b => b.TextContent.Contains("Save Changes"));
 
-            await cut.FindAll("button").First(b => b.TextContent.Contains("All Domains")).ClickAsync(new MouseEventArgs());
+            await ClickButtonAsync(cut, "All Domains");
             Assert.Equal(new[] { false }, _backReports);
         }
 
@@ -48,12 +48,12 @@ namespace QuariVio.Tests
             var cut = RenderDetails(domain);
 
             await cut.Find("tbody button").ClickAsync(new MouseEventArgs());
-            await cut.FindAll("button").First(b => b.TextContent.Contains("Save Changes")).ClickAsync(new MouseEventArgs());
+            await ClickButtonAsync(cut, "Save Changes");
             Assert.Equal(new[] { "Please add at least one owner" }, Snackbars);
             Assert.Empty(Backend.Requests);
 
             domain.Owners.Add(new AADObjectModel { ObjectId = "g1", FriendlyName = "DevOps" });
-            await cut.FindAll("button").First(b => b.TextContent.Contains("Save Changes")).ClickAsync(new MouseEventArgs());
+            await ClickButtonAsync(cut, "Save Changes");
             Assert.Equal("g1", JsonSerializer.Deserialize<MonitoredDomainDetailsModel>(Backend.Requests.Single().Body).Owners.Single().ObjectId);
             Assert.Equal(new[] { true }, _backReports);
         }
@@ -68,7 +68,7 @@ namespace QuariVio.Tests
             // The trash click waits on the dialog's result, so it is not awaited here.
             cut.Find("button.float-right").Click();
             dialogs.WaitForAssertion(() => Assert.Contains("stop monitoring shop.example.com and its sub domains?", dialogs.Markup));
-            await dialogs.FindAll("button").First(b => b.TextContent.Trim() == "Cancel").ClickAsync(new MouseEventArgs());
+            await ClickButtonAsync(dialogs, "Cancel");
             Assert.Empty(Backend.Requests);
 
             cut.Find("button.float-right").Click();
@@ -86,11 +86,11 @@ namespace QuariVio.Tests
             await cut.Find("tbody button").ClickAsync(new MouseEventArgs());
             Domain().Owners.ForEach(cut.Instance.Domain.Owners.Add);
 
-            await cut.FindAll("button").First(b => b.TextContent.Contains("Save Changes")).ClickAsync(new MouseEventArgs());
+            await ClickButtonAsync(cut, "Save Changes");
             Assert.Equal("response is null", Telemetry.Single().Exception.Message);
 
             Backend.Answer("/api/Domains/EditMonitorDomain", "", HttpStatusCode.BadGateway);
-            await cut.FindAll("button").First(b => b.TextContent.Contains("Save Changes")).ClickAsync(new MouseEventArgs());
+            await ClickButtonAsync(cut, "Save Changes");
             Assert.Equal(2, Backend.Requests.Count);
             Assert.Single(Telemetry);
             Assert.Equal(new[] { "Error contacting server, please try again" }, Snackbars);

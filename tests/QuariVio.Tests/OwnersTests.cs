@@ -88,11 +88,11 @@ namespace QuariVio.Tests
             Assert.Equal("Please add at least one owner", cut.Find("h4").TextContent);
 
             await cut.Find("#DomainID").ChangeAsync(new ChangeEventArgs { Value = "AbC" });
-            await cut.FindAll("button").First(b => b.TextContent == "Add").ClickAsync(new MouseEventArgs());
+            await ClickButtonAsync(cut, "Add");
             Assert.Equal(("AbC", "User"), (owners.Single().ObjectId, owners.Single().ObjectType));
 
             await cut.Find("#DomainID").ChangeAsync(new ChangeEventArgs { Value = "abc" });
-            await cut.FindAll("button").First(b => b.TextContent == "Add").ClickAsync(new MouseEventArgs());
+            await ClickButtonAsync(cut, "Add");
             Assert.Single(owners);
             Assert.Equal(new[] { "Owner already added" }, Snackbars);
 

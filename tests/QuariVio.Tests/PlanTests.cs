@@ -21,13 +21,13 @@ namespace QuariVio.Tests
             await cut.Find("#name").ChangeAsync(new ChangeEventArgs { Value = "Gold" });
             var feature = cut.Find("input[placeholder='Enter Feature']");
             await feature.ChangeAsync(new ChangeEventArgs { Value = "   " });
-            await cut.FindAll("button").First(b => b.TextContent == "Add Feature").ClickAsync(new MouseEventArgs());
+            await ClickButtonAsync(cut, "Add Feature");
             await feature.ChangeAsync(new ChangeEventArgs { Value = "Alerts" });
-            await cut.FindAll("button").First(b => b.TextContent == "Add Feature").ClickAsync(new MouseEventArgs());
+            await ClickButtonAsync(cut, "Add Feature");
             await cut.Find("input[placeholder='Enter Price']").ChangeAsync(new ChangeEventArgs { Value = "$5" });
-            await cut.FindAll("button").First(b => b.TextContent == "Add Price").ClickAsync(new MouseEventArgs());
+            await ClickButtonAsync(cut, "Add Price");
 
-            await cut.FindAll("button").First(b => b.TextContent == "Create Plan").ClickAsync(new MouseEventArgs());
+            await ClickButtonAsync(cut, "Create Plan");
 
             var sent = JsonSerializer.Deserialize<PlanModel>(Backend.Requests.Single().Body);
             Assert.Equal(("price_gold", "Gold"), (sent.PlanID, sent.PlanName));
@@ -42,7 +42,7 @@ namespace QuariVio.Tests
             Backend.Answer("/api/PlanAdmin/SetAzurePlan", "not json");
             var cut = Render<CreatePlanComponent>(ps => ps.Add(p => p.IsAzure, true));
 
-            await cut.FindAll("button").First(b => b.TextContent == "Create Plan").ClickAsync(new MouseEventArgs());
+            await ClickButtonAsync(cut, "Create Plan");
 
             Assert.Equal("/api/PlanAdmin/SetAzurePlan", Backend.Requests.Single().Path);
             Assert.Equal(new[] { "Error contacting server." }, Snackbars);
@@ -55,7 +55,7 @@ namespace QuariVio.Tests
             Backend.Answer("/api/PlanAdmin/SetStripePlan", "", HttpStatusCode.InternalServerError);
             var cut = Render<CreatePlanComponent>();
 
-            await cut.FindAll("button").First(b => b.TextContent == "Create Plan").ClickAsync(new MouseEventArgs());
+            await ClickButtonAsync(cut, "Create Plan");
 
             Assert.Equal(new[] { "500 Internal Server Error" }, Snackbars);
         }
@@ -69,7 +69,7 @@ namespace QuariVio.Tests
 
             await cut.FindAll("tbody button")[0].ClickAsync(new MouseEventArgs());
             await cut.Find("#description").ChangeAsync(new ChangeEventArgs { Value = "Small estates" });
-            await cut.FindAll("button").First(b => b.TextContent == "Update Plan").ClickAsync(new MouseEventArgs());
+            await ClickButtonAsync(cut, "Update Plan");
 
             var sent = JsonSerializer.Deserialize<PlanModel>(Backend.Requests.Single().Body);
             Assert.Equal(new[] { "Reports" }, sent.PlanFeatures);
@@ -85,7 +85,7 @@ namespace QuariVio.Tests
             Backend.Answer("/api/PapiAdmin/SetAzurePlan", Result(true, "saved"));
             var cut = Render<EditPlanComponent>(ps => ps.Add(p => p.PlanToEdit, new PlanModel { PlanName = "Basic" }).Add(p => p.IsAzure, true));
 
-            await cut.FindAll("button").First(b => b.TextContent == "Update Plan").ClickAsync(new MouseEventArgs());
+            await ClickButtonAsync(cut, "Update Plan");
 
             Assert.Equal("/api/PapiAdmin/SetAzurePlan", Backend.Requests.Single().Path);
         }
@@ -149,7 +149,7 @@ namespace QuariVio.Tests
             cut.WaitForAssertion(() => Assert.Equal("Error getting available plans please try again.", cut.Find("h3").TextContent));
 
             Backend.Answers.Clear();
-            await cut.FindAll("button").First(b => b.TextContent.Trim() == "Retry").ClickAsync(new MouseEventArgs());
+            await ClickButtonAsync(cut, "Retry");
             cut.WaitForAssertion(() => Assert.Equal("Error contacting server please try again.", cut.Find("h3").TextContent));
         }
 

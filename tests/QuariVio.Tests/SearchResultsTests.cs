@@ -1,6 +1,5 @@
 using System.Text.Json;
 using CTMon.Shared.Models;
-using Microsoft.AspNetCore.Components.Web;
 using Microsoft.AspNetCore.Components;
 using QuariVio.Components;
 using SSHManWeb.Shared.Models;
@@ -78,16 +77,16 @@ namespace QuariVio.Tests
             DomainMonitoringRequestModel raised = null;
             var cut = RenderResults(Search(1), requested: r => raised = r);
             // Domains are sorted by name, descending.
-            await cut.FindAll("button").First(b => b.TextContent.Trim() == "Monitor Domain").ClickAsync(new MouseEventArgs());
+            await ClickButtonAsync(cut, "Monitor Domain");
             Assert.Equal("mail.example.com", cut.Find("#domainName").GetAttribute("value"));
 
-            await cut.FindAll("button").First(b => b.TextContent.Trim() == "Monitor Domain").ClickAsync(new MouseEventArgs());
+            await ClickButtonAsync(cut, "Monitor Domain");
             Assert.Null(raised);
             Assert.Equal(new[] { "Please add at least one owner" }, Snackbars);
 
             cut.FindComponent<OwnersComponent>().Instance.Owners.Add(new AADObjectModel { ObjectId = "1", FriendlyName = "Ops" });
             await cut.Find("input[type='checkbox']").ChangeAsync(new ChangeEventArgs { Value = true });
-            await cut.FindAll("button").First(b => b.TextContent.Trim() == "Monitor Domain").ClickAsync(new MouseEventArgs());
+            await ClickButtonAsync(cut, "Monitor Domain");
             Assert.Equal(("mail.example.com", true, 1), (raised.Domain, raised.MonitorSubDomains, raised.Owners.Count));
         }
 
@@ -97,15 +96,15 @@ namespace QuariVio.Tests
             var stops = new List<DomainMonitoringRequestModel>();
             var info = Search(1);
             var cut = RenderResults(info, stopped: stops.Add);
-            await cut.FindAll("button").First(b => b.TextContent.Trim() == "Stop Monitoring").ClickAsync(new MouseEventArgs());
+            await ClickButtonAsync(cut, "Stop Monitoring");
             Assert.Equal(("shop.example.com", false), (stops[0].Domain, stops[0].MonitorSubDomains));
 
-            await cut.FindAll("button").First(b => b.TextContent.Trim() == "Monitor All Domains").ClickAsync(new MouseEventArgs());
+            await ClickButtonAsync(cut, "Monitor All Domains");
             Assert.Equal("example.com", cut.Find("#domainName").GetAttribute("value"));
 
             info.SubDomainsMonitored = true;
             cut = RenderResults(info, stopped: stops.Add);
-            await cut.FindAll("button").First(b => b.TextContent.Trim() == "Stop Monitoring Sub Domains").ClickAsync(new MouseEventArgs());
+            await ClickButtonAsync(cut, "Stop Monitoring Sub Domains");
             Assert.Equal(("example.com", true), (stops[1].Domain, stops[1].MonitorSubDomains));
         }
 
@@ -115,10 +114,10 @@ namespace QuariVio.Tests
             var info = Search(15);
             var cut = RenderResults(info, more: i => { i.Certificates.AddRange(Enumerable.Range(15, 10).Select(Cert)); i.CertsIndex = 3; });
 
-            await cut.FindAll("button").First(b => b.TextContent.Trim() == "Get More Certificates").ClickAsync(new MouseEventArgs());
+            await ClickButtonAsync(cut, "Get More Certificates");
             Assert.Equal(25, info.Certificates.Count);
 
-            await cut.FindAll("button").First(b => b.TextContent.Contains("Download Certificates")).ClickAsync(new MouseEventArgs());
+            await ClickButtonAsync(cut, "Download Certificates");
             var saved = JSInterop.VerifyInvoke("saveAsFile");
             Assert.Equal("DomainCertificates.csv", saved.Arguments[0]);
             Assert.StartsWith("SubjectName,NotBefore", System.Text.Encoding.UTF8.GetString(Convert.FromBase64String((string)saved.Arguments[1])));
