@@ -31,12 +31,11 @@ namespace SSHCertificatesClientSide.Services
             try
             {
                 using var response = await send();
-                var body = await response.Content.ReadAsStringAsync();
                 if (!response.IsSuccessStatusCode)
                 {
                     return new APIResultModel(false, $"{(int)response.StatusCode} {response.ReasonPhrase}");
                 }
-                return new APIResultModel(true, body);
+                return new APIResultModel(true, await response.Content.ReadAsStringAsync());
             }
             catch (Exception ex)
             {
