@@ -40,6 +40,7 @@ namespace QuariVio.Components
         private bool _requesting;
         private int _numberOfPages;
         private int _pageSelected;
+        private CertsResponseModel _pagedDomainInfo;
         private bool _isMobile;
         private bool _gettingCerts;
         [Inject]
@@ -62,13 +63,18 @@ namespace QuariVio.Components
         }
         private void SetNumberOfCertPages()
         {
-            // Every parameter update sends the view back to the first page of certificates.
-            _pageSelected = 1;
+            // A new DomainInfo sends the view back to the first page of certificates. The same
+            // one passed again, as after GetMoreCerts, keeps the page the user picked.
+            if (_pagedDomainInfo != DomainInfo)
+            {
+                _pagedDomainInfo = DomainInfo;
+                _pageSelected = 1;
+            }
             if (DomainInfo?.Certificates != null)
             {
-                // Ten certificates per page, plus one page. For example, 25 certificates gives 25
-                // / 10 + 1 = 3 pages. The ?? 1 covers a null count.
-                _numberOfPages = (DomainInfo?.Certificates?.Count / 10) + 1 ?? 1;
+                // Ten certificates per page, rounded up, and at least one page. For example, 25
+                // certificates gives 3 pages and 30 gives 3. The ?? 1 covers a null count.
+                _numberOfPages = Math.Max((DomainInfo?.Certificates?.Count + 9) / 10 ?? 1, 1);
             }
             else
             {
@@ -101,7 +107,7 @@ namespace QuariVio.Components
                 await GetMoreCerts.InvokeAsync(DomainInfo);
                 if (DomainInfo?.Certificates != null)
                 {
-                    _numberOfPages = (DomainInfo?.Certificates?.Count / 10) + 1 ?? 1;
+                    _numberOfPages = Math.Max((DomainInfo?.Certificates?.Count + 9) / 10 ?? 1, 1);
                 }
                 else
                 {

@@ -15,7 +15,7 @@ namespace QuariVio.Components
     /// <summary>
     /// Lists the owners passed in through Owners. In edit mode it also shows a form to add an owner
     /// by ID and type, and a delete button on each row. Owners is changed in place, and
-    /// OwnersChanged is raised after each add attempt and each delete.
+    /// OwnersChanged is raised after each add and each delete.
     /// </summary>
     public class DumbOwnersComponent : ComponentBase
     {
@@ -74,10 +74,15 @@ namespace QuariVio.Components
 
         private async Task AddAADObjectOwnerAsync()
         {
+            // A list left null is created at the first add, as the empty message promises.
+            Owners ??= new List<AADObjectModel>();
             // The ID match ignores case, so "AbC" and "abc" count as the same owner. On a match
             // the pending entry is dropped and only a warning is shown.
             if (Owners.FirstOrDefault(i => string.Equals(i.ObjectId, _tempAADOwners.ObjectId, StringComparison.InvariantCultureIgnoreCase)) == null)
+            {
                 Owners.Add(_tempAADOwners);
+                await OwnersChanged.InvokeAsync(true);
+            }
             else
             {
                 Snackbar.Add("Owner already added", Severity.Warning);
@@ -86,8 +91,6 @@ namespace QuariVio.Components
             // An added instance now sits in Owners, so reusing it would let the input box edit a
             // listed owner. The reset also clears the input and sets the type back to "User".
             _tempAADOwners = new AADObjectModel { ObjectType = "User" };
-            // This is raised even when the duplicate was refused and Owners did not change.
-            await OwnersChanged.InvokeAsync(true);
             // Re-renders so the cleared input and any new row show up right away.
             StateHasChanged();
         }

@@ -148,8 +148,7 @@ namespace QuariVio.Components
         }
 
         /// <summary>
-        /// The bool from OwnersComponent is ignored. Any notification counts as a change, including
-        /// a rejected duplicate add.
+        /// The bool from OwnersComponent is ignored. Any notification counts as a change.
         /// </summary>
         void OwnersChanged(bool randy)
         {

@@ -35,8 +35,7 @@ namespace QuariVio.Components
         [Parameter]
         public bool AllObjects { get; set; } = false;
         /// <summary>
-        /// Must not be null when IsEdit is true. Adding and deleting call it directly, and only
-        /// rendering checks for null.
+        /// Left null, it is created at the first add.
         /// </summary>
         [Parameter]
         public List<AADObjectModel> Owners { get; set; } = default!;
@@ -78,11 +77,13 @@ namespace QuariVio.Components
 
         protected async Task AddAADObjectOwnerAsync(AADObjectModel tempAADOwners)
         {
+            Owners ??= new List<AADObjectModel>();
             // Duplicates are found by ObjectId, ignoring case, so "ABC-1" and "abc-1" count as the
             // same owner and only the first is kept.
             if (Owners.FirstOrDefault(i => i.ObjectId.Equals(tempAADOwners.ObjectId, StringComparison.InvariantCultureIgnoreCase)) == default)
             {
                 Owners.Add(tempAADOwners);
+                await OwnersChanged.InvokeAsync(true);
             }
             else
             {
@@ -91,9 +92,6 @@ namespace QuariVio.Components
             }
 
             _tempAADOwners = new AADObjectModel();
-            // Raised even when the duplicate was rejected, so the parent marks itself changed
-            // without any real edit.
-            await OwnersChanged.InvokeAsync(true);
             // Needed because _tempAADOwners was reset inside a callback from a child component.
             StateHasChanged();
         }

@@ -37,6 +37,18 @@ namespace QuariVio.Tests
         }
 
         [Fact]
+        public async Task Owners_TheFirstPickWorksWithNoListPassedIn()
+        {
+            Backend.Answer("/api/Graph/SearchUsersAndGroups?search=sec", JsonSerializer.Serialize(Directory));
+            var cut = RenderOwners(null);
+
+            await cut.Find("input").InputAsync(new ChangeEventArgs { Value = "sec" });
+            cut.WaitForAssertion(() => cut.Find("li").Click());
+
+            cut.WaitForAssertion(() => Assert.Equal("Security", cut.Find("tbody td").TextContent));
+        }
+
+        [Fact]
         public async Task Owners_AllObjectsSearchesEverything()
         {
             var cut = RenderOwners(new List<AADObjectModel>(), allObjects: true);
@@ -98,6 +110,18 @@ namespace QuariVio.Tests
 
             await cut.Find("tbody button").ClickAsync(new MouseEventArgs());
             Assert.Empty(owners);
+        }
+
+        [Fact]
+        public async Task DumbOwners_TheFirstAddWorksWithNoListPassedIn()
+        {
+            var cut = RenderDumbOwners(null);
+
+            await cut.Find("#DomainID").ChangeAsync(new ChangeEventArgs { Value = "AbC" });
+            await ClickButtonAsync(cut, "Add");
+
+            Assert.Equal("AbC", cut.Instance.Owners.Single().ObjectId);
+            Assert.Equal("AbC", cut.FindAll("tbody td")[1].TextContent);
         }
 
         [Fact]

@@ -124,6 +124,19 @@ namespace QuariVio.Tests
         }
 
         [Fact]
+        public async Task SearchResults_AFetchNearTheLastPageKeepsThePickedPage()
+        {
+            var info = Search(25);
+            var cut = RenderResults(info, more: i => { i.Certificates.AddRange(Enumerable.Range(25, 10).Select(Cert)); i.CertsIndex = 3; });
+
+            await ClickButtonAsync(cut, "2");
+            cut.Render();
+
+            Assert.Equal(35, info.Certificates.Count);
+            Assert.Equal("CN=host10.example.com", cut.FindAll("h4").First(h => h.TextContent.StartsWith("CN=host")).TextContent.Trim());
+        }
+
+        [Fact]
         public void SearchResults_BlankThumbprintShowsTheCertTextAsAnError()
         {
             var info = Search(1);
