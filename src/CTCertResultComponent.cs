@@ -139,7 +139,7 @@ namespace QuariVio.Components
             _domainRequest = new(domain);
             _currentDomain = string.Empty;
         }
-        private void OwnersChanged(bool randy) { }
+        private void OwnersChanged(bool changed) { }
         private async Task StopDomainMonitoringRequestedAsync(string domain)
         {
             await StopMonitoringRequested.InvokeAsync(new(domain));

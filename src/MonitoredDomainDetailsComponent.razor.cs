@@ -101,22 +101,22 @@ namespace QuariVio.Components
                 {
                     try
                     {
-                        var innerRresult = JsonSerializer.Deserialize<APIResultModel>(serviceResult.Message);
-                        if (innerRresult is null)
+                        var innerResult = JsonSerializer.Deserialize<APIResultModel>(serviceResult.Message);
+                        if (innerResult is null)
                         {
                             // A null body is thrown so it takes the same logging and "try again"
                             // path as malformed JSON.
                             throw new Exception("response is null");
                         }
 
-                        if (innerRresult.Success)
+                        if (innerResult.Success)
                         {
-                            Snackbar.Add(innerRresult.Message, Severity.Success);
+                            Snackbar.Add(innerResult.Message, Severity.Success);
                             await BackToDomainsAsync(true);
                         }
                         else
                         {
-                            Snackbar.Add(innerRresult.Message, Severity.Error);
+                            Snackbar.Add(innerResult.Message, Severity.Error);
                         }
                     }
                     catch (Exception ex)
@@ -150,7 +150,7 @@ namespace QuariVio.Components
         /// <summary>
         /// The bool from OwnersComponent is ignored. Any notification counts as a change.
         /// </summary>
-        void OwnersChanged(bool randy)
+        void OwnersChanged(bool changed)
         {
             _changed = true;
         }
@@ -189,20 +189,20 @@ namespace QuariVio.Components
             {
                 try
                 {
-                    var innerRresult = JsonSerializer.Deserialize<APIResultModel>(result.Message);
-                    if (innerRresult is null)
+                    var innerResult = JsonSerializer.Deserialize<APIResultModel>(result.Message);
+                    if (innerResult is null)
                     {
                         throw new Exception("response is null");
                     }
 
-                    if (innerRresult.Success)
+                    if (innerResult.Success)
                     {
-                        Snackbar.Add(innerRresult.Message, Severity.Success);
+                        Snackbar.Add(innerResult.Message, Severity.Success);
                         await BackToDomainsAsync(true);
                     }
                     else
                     {
-                        Snackbar.Add(innerRresult.Message, Severity.Error);
+                        Snackbar.Add(innerResult.Message, Severity.Error);
                     }
 
                 }
