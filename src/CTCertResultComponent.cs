@@ -318,7 +318,7 @@ namespace QuariVio.Components
             builder.AddAttribute(47, "value", BindConverter.FormatValue(_domainRequest.Domain));
             // The input is readonly, but the binder still writes any change back to
             // _domainRequest.Domain.
-            builder.AddAttribute(48, "onchange", EventCallback.Factory.CreateBinder(this, new Action<string>(value => _domainRequest.Domain = value), _domainRequest.Domain));
+            builder.AddAttribute(48, "onchange", EventCallback.Factory.CreateBinder(this, value => _domainRequest.Domain = value, _domainRequest.Domain));
             builder.SetUpdatesAttributeName("value");
             builder.CloseElement();
             builder.CloseElement();
@@ -333,7 +333,7 @@ namespace QuariVio.Components
             builder.AddComponentParameter(56, "Value", _domainRequest.MonitorSubDomains);
             // The checkbox writes straight into the pending request, so SendCreateReqToServer
             // sends its current value.
-            builder.AddComponentParameter(57, "ValueChanged", EventCallback.Factory.Create<bool>(this, new Action<bool>(value => _domainRequest.MonitorSubDomains = value)));
+            builder.AddComponentParameter(57, "ValueChanged", EventCallback.Factory.Create<bool>(this, value => _domainRequest.MonitorSubDomains = value));
             builder.CloseComponent();
             builder.CloseElement();
             builder.AddMarkupContent(58, "\n                            ");
@@ -538,7 +538,7 @@ namespace QuariVio.Components
             if (context.Success)
             {
                 builder.OpenElement(174, "button");
-                builder.AddAttribute(175, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(() => StopDomainMonitoringRequestedAsync(context.Message))));
+                builder.AddAttribute(175, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => StopDomainMonitoringRequestedAsync(context.Message)));
                 builder.AddAttribute(176, "class", "btn btn-danger");
                 builder.AddMarkupContent(177, "\n                                                Stop Monitoring\n                                            ");
                 builder.CloseElement();
@@ -552,7 +552,7 @@ namespace QuariVio.Components
                 return;
             }
             builder.OpenElement(180, "button");
-            builder.AddAttribute(181, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Action(() => DomainMonitoringSelected(context.Message))));
+            builder.AddAttribute(181, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => DomainMonitoringSelected(context.Message)));
             builder.AddAttribute(182, "class", "btn btn-primary");
             builder.AddMarkupContent(183, "\n                                                Monitor Domain\n                                            ");
             builder.CloseElement();

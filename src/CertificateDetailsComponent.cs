@@ -64,7 +64,7 @@ namespace QuariVio.Components
             // small and medium screens.
             __builder.AddAttribute(4, "class", "col-sm-6 col-lg-3 col-md-6");
             __builder.OpenComponent<MudText>(5);
-            __builder.AddComponentParameter(6, "Typo", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Typo>(Typo.body1));
+            __builder.AddComponentParameter(6, "Typo", Typo.body1);
             __builder.AddAttribute(7, "ChildContent", (RenderFragment)((__builder2) =>
             {
                 __builder2.AddMarkupContent(8, "<b>Subject Name</b>");
@@ -77,7 +77,7 @@ namespace QuariVio.Components
             // which are 9.
             __builder.AddAttribute(11, "class", "col-sm-6 col-lg-6 col-md-6");
             __builder.OpenComponent<MudText>(12);
-            __builder.AddComponentParameter(13, "Typo", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Typo>(Typo.body1));
+            __builder.AddComponentParameter(13, "Typo", Typo.body1);
             __builder.AddAttribute(14, "ChildContent", (RenderFragment)((__builder2) =>
             {
                 // AddContent HTML-encodes the value, unlike the AddMarkupContent labels, which are
@@ -93,7 +93,7 @@ namespace QuariVio.Components
             __builder.OpenElement(19, "div");
             __builder.AddAttribute(20, "class", "col-sm-6 col-lg-3 col-md-6");
             __builder.OpenComponent<MudText>(21);
-            __builder.AddComponentParameter(22, "Typo", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Typo>(Typo.body1));
+            __builder.AddComponentParameter(22, "Typo", Typo.body1);
             __builder.AddAttribute(23, "ChildContent", (RenderFragment)((__builder2) =>
             {
                 __builder2.AddMarkupContent(24, "<b>Domains</b>");
@@ -104,7 +104,7 @@ namespace QuariVio.Components
             __builder.OpenElement(26, "div");
             __builder.AddAttribute(27, "class", "col-sm-6 col-lg-9 col-md-6");
             __builder.OpenComponent<MudText>(28);
-            __builder.AddComponentParameter(29, "Typo", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Typo>(Typo.body1));
+            __builder.AddComponentParameter(29, "Typo", Typo.body1);
             __builder.AddAttribute(30, "ChildContent", (RenderFragment)((__builder2) =>
             {
                 __builder2.AddContent(31, subjectAltNames);
@@ -118,7 +118,7 @@ namespace QuariVio.Components
             __builder.OpenElement(35, "div");
             __builder.AddAttribute(36, "class", "col-sm-6 col-lg-3 col-md-6");
             __builder.OpenComponent<MudText>(37);
-            __builder.AddComponentParameter(38, "Typo", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Typo>(Typo.body1));
+            __builder.AddComponentParameter(38, "Typo", Typo.body1);
             __builder.AddAttribute(39, "ChildContent", (RenderFragment)((__builder2) =>
             {
                 __builder2.AddMarkupContent(40, "<b>Not Before</b>");
@@ -129,7 +129,7 @@ namespace QuariVio.Components
             __builder.OpenElement(42, "div");
             __builder.AddAttribute(43, "class", "col-sm-6 col-lg-9 col-md-6");
             __builder.OpenComponent<MudText>(44);
-            __builder.AddComponentParameter(45, "Typo", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Typo>(Typo.body1));
+            __builder.AddComponentParameter(45, "Typo", Typo.body1);
             __builder.AddAttribute(46, "ChildContent", (RenderFragment)((__builder2) =>
             {
                 // CreateDate is shown under "Not Before". It is rendered with its default string
@@ -145,7 +145,7 @@ namespace QuariVio.Components
             __builder.OpenElement(51, "div");
             __builder.AddAttribute(52, "class", "col-sm-6 col-lg-3 col-md-6");
             __builder.OpenComponent<MudText>(53);
-            __builder.AddComponentParameter(54, "Typo", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Typo>(Typo.body1));
+            __builder.AddComponentParameter(54, "Typo", Typo.body1);
             __builder.AddAttribute(55, "ChildContent", (RenderFragment)((__builder2) =>
             {
                 __builder2.AddMarkupContent(56, "<b>Not After</b>");
@@ -156,7 +156,7 @@ namespace QuariVio.Components
             __builder.OpenElement(58, "div");
             __builder.AddAttribute(59, "class", "col-sm-6 col-lg-9 col-md-6");
             __builder.OpenComponent<MudText>(60);
-            __builder.AddComponentParameter(61, "Typo", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Typo>(Typo.body1));
+            __builder.AddComponentParameter(61, "Typo", Typo.body1);
             __builder.AddAttribute(62, "ChildContent", (RenderFragment)((__builder2) =>
             {
                 // ExpiryDate is shown under "Not After", also in its default string form.
@@ -171,7 +171,7 @@ namespace QuariVio.Components
             __builder.OpenElement(67, "div");
             __builder.AddAttribute(68, "class", "col-sm-6 col-lg-3 col-md-6");
             __builder.OpenComponent<MudText>(69);
-            __builder.AddComponentParameter(70, "Typo", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Typo>(Typo.body1));
+            __builder.AddComponentParameter(70, "Typo", Typo.body1);
             __builder.AddAttribute(71, "ChildContent", (RenderFragment)((__builder2) =>
             {
                 __builder2.AddMarkupContent(72, "<b>Thumbprint</b>");
@@ -182,7 +182,7 @@ namespace QuariVio.Components
             __builder.OpenElement(74, "div");
             __builder.AddAttribute(75, "class", "col-sm-6 col-lg-9 col-md-6");
             __builder.OpenComponent<MudText>(76);
-            __builder.AddComponentParameter(77, "Typo", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Typo>(Typo.body1));
+            __builder.AddComponentParameter(77, "Typo", Typo.body1);
             __builder.AddAttribute(78, "ChildContent", (RenderFragment)((__builder2) =>
             {
                 __builder2.AddContent(79, Cert.Thumbprint);
@@ -196,7 +196,7 @@ namespace QuariVio.Components
             __builder.OpenElement(83, "div");
             __builder.AddAttribute(84, "class", "col-sm-6 col-lg-3 col-md-6");
             __builder.OpenComponent<MudText>(85);
-            __builder.AddComponentParameter(86, "Typo", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Typo>(Typo.body1));
+            __builder.AddComponentParameter(86, "Typo", Typo.body1);
             __builder.AddAttribute(87, "ChildContent", (RenderFragment)((__builder2) =>
             {
                 __builder2.AddMarkupContent(88, "<b>Issuing CA</b>");
@@ -207,7 +207,7 @@ namespace QuariVio.Components
             __builder.OpenElement(90, "div");
             __builder.AddAttribute(91, "class", "col-sm-6 col-lg-9 col-md-6");
             __builder.OpenComponent<MudText>(92);
-            __builder.AddComponentParameter(93, "Typo", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Typo>(Typo.body1));
+            __builder.AddComponentParameter(93, "Typo", Typo.body1);
             __builder.AddAttribute(94, "ChildContent", (RenderFragment)((__builder2) =>
             {
                 __builder2.AddContent(95, Cert.Issuer);
@@ -221,7 +221,7 @@ namespace QuariVio.Components
             __builder.OpenElement(99, "div");
             __builder.AddAttribute(100, "class", "col-sm-6 col-lg-3 col-md-6");
             __builder.OpenComponent<MudText>(101);
-            __builder.AddComponentParameter(102, "Typo", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Typo>(Typo.body1));
+            __builder.AddComponentParameter(102, "Typo", Typo.body1);
             __builder.AddAttribute(103, "ChildContent", (RenderFragment)((__builder2) =>
             {
                 __builder2.AddMarkupContent(104, "<b>Signature Algorithm</b>");
@@ -232,7 +232,7 @@ namespace QuariVio.Components
             __builder.OpenElement(106, "div");
             __builder.AddAttribute(107, "class", "col-sm-6 col-lg-9 col-md-6");
             __builder.OpenComponent<MudText>(108);
-            __builder.AddComponentParameter(109, "Typo", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Typo>(Typo.body1));
+            __builder.AddComponentParameter(109, "Typo", Typo.body1);
             __builder.AddAttribute(110, "ChildContent", (RenderFragment)((__builder2) =>
             {
                 __builder2.AddContent(111, Cert.SignatureAlgorithm);
@@ -250,7 +250,7 @@ namespace QuariVio.Components
                 __builder.OpenElement(114, "div");
                 __builder.AddAttribute(115, "class", "col-sm-6 col-lg-3 col-md-6");
                 __builder.OpenComponent<MudText>(116);
-                __builder.AddComponentParameter(117, "Typo", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Typo>(Typo.body1));
+                __builder.AddComponentParameter(117, "Typo", Typo.body1);
                 __builder.AddAttribute(118, "ChildContent", (RenderFragment)((__builder2) =>
                 {
                     __builder2.AddMarkupContent(119, "<b>Key Size</b>");
@@ -261,7 +261,7 @@ namespace QuariVio.Components
                 __builder.OpenElement(121, "div");
                 __builder.AddAttribute(122, "class", "col-sm-6 col-lg-9 col-md-6");
                 __builder.OpenComponent<MudText>(123);
-                __builder.AddComponentParameter(124, "Typo", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Typo>(Typo.body1));
+                __builder.AddComponentParameter(124, "Typo", Typo.body1);
                 __builder.AddAttribute(125, "ChildContent", (RenderFragment)((__builder2) =>
                 {
                     __builder2.AddContent(126, Cert.KeySize);

@@ -112,7 +112,7 @@ namespace QuariVio.Components
                 builder.OpenComponent<EditForm>(2);
                 // The form is bound to the pending object. After an add it is replaced with a new
                 // instance, so the form gets a new edit context.
-                builder.AddComponentParameter(3, "Model", (object)_tempAADOwners);
+                builder.AddComponentParameter(3, "Model", _tempAADOwners);
                 builder.AddAttribute(4, "ChildContent", (RenderFragment<EditContext>)(editContext => form =>
                 {
                     form.OpenElement(5, "div");

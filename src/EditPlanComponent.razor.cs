@@ -139,7 +139,7 @@ namespace QuariVio.Components
             builder.OpenElement(9, "button");
             // The header button calls UpdatePlanAsync directly. It is not a form submit, so
             // EditForm validation never runs before saving.
-            builder.AddAttribute(10, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(UpdatePlanAsync)));
+            builder.AddAttribute(10, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, UpdatePlanAsync));
             builder.AddAttribute(11, "class", "btn btn-primary float-right");
             builder.AddContent(12, "Update Plan");
             builder.CloseElement();
@@ -148,7 +148,7 @@ namespace QuariVio.Components
             builder.OpenElement(13, "div");
             builder.AddAttribute(14, "class", "card-body text-dark");
             builder.OpenComponent<EditForm>(15);
-            builder.AddAttribute(16, "Model", (object)PlanToEdit);
+            builder.AddAttribute(16, "Model", PlanToEdit);
             // The EditContext argument is unused. The form content always comes from
             // BuildPlanForm.
             builder.AddAttribute(17, "ChildContent", (RenderFragment<EditContext>)(context => BuildPlanForm));
@@ -169,11 +169,11 @@ namespace QuariVio.Components
             builder.AddAttribute(6, "id", "description");
             builder.AddAttribute(7, "class", "form-control");
             builder.AddAttribute(8, "Placeholder", "Enter Plan Description");
-            builder.AddAttribute(9, "Value", (object)PlanToEdit.PlanDescription);
+            builder.AddAttribute(9, "Value", PlanToEdit.PlanDescription);
             // ValueChanged and ValueExpression together act as @bind-Value. InputText needs
             // ValueExpression to find the field, so removing it throws at render time.
-            builder.AddAttribute(10, "ValueChanged", EventCallback.Factory.Create<string>(this, new Action<string>(value => PlanToEdit.PlanDescription = value)));
-            builder.AddAttribute(11, "ValueExpression", (object)(Expression<Func<string>>)(() => PlanToEdit.PlanDescription));
+            builder.AddAttribute(10, "ValueChanged", EventCallback.Factory.Create<string>(this, value => PlanToEdit.PlanDescription = value));
+            builder.AddAttribute(11, "ValueExpression", (Expression<Func<string>>)(() => PlanToEdit.PlanDescription));
             builder.CloseComponent();
             builder.CloseElement();
             builder.CloseElement();
@@ -258,7 +258,7 @@ namespace QuariVio.Components
                     builder.OpenElement(32, "button");
                     // The lambda captures this row's item, so delete removes that string, not
                     // whatever sits at the row's index later.
-                    builder.AddAttribute(33, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Action<MouseEventArgs>(e => deleteItem(item))));
+                    builder.AddAttribute(33, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, e => deleteItem(item)));
                     builder.AddAttribute(34, "style", "border-width: 0px; background-color: transparent; margin: 10px; color:#E74D4D");
                     builder.AddMarkupContent(35, "<i class=\"far fa-trash-alt\"></i>");
                     builder.CloseElement();

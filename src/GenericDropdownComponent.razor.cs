@@ -36,9 +36,9 @@ namespace QuariVio.Components
             builder.AddAttribute(3, "Style", "margin-top: 0;");
             // With Strict on, only values from the item list are shown as selected.
             builder.AddAttribute(4, "Strict", true);
-            builder.AddAttribute(5, "ValueChanged", EventCallback.Factory.Create<string>(this, new Func<string, Task>(OnCertSelected)));
-            builder.AddAttribute(6, "Value", (object)DefaultValue);
-            builder.AddAttribute(7, "Variant", (object)Variant.Outlined);
+            builder.AddAttribute(5, "ValueChanged", EventCallback.Factory.Create<string>(this, OnCertSelected));
+            builder.AddAttribute(6, "Value", DefaultValue);
+            builder.AddAttribute(7, "Variant", Variant.Outlined);
             builder.AddAttribute(8, "Format", "F2");
             builder.AddAttribute(9, "ChildContent", (RenderFragment)(options =>
             {
@@ -46,7 +46,7 @@ namespace QuariVio.Components
                 foreach (var item in AvailableOptions)
                 {
                     options.OpenComponent<MudSelectItem<string>>(10);
-                    options.AddAttribute(11, "Value", (object)item);
+                    options.AddAttribute(11, "Value", item);
                     options.AddAttribute(12, "ChildContent", (RenderFragment)(content => content.AddContent(13, item)));
                     options.CloseComponent();
                 }

@@ -265,7 +265,7 @@ namespace QuariVio.Components
                     else
                     {
                         builder.OpenElement(18, "button");
-                        builder.AddAttribute(19, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(SaveChangesAsync)));
+                        builder.AddAttribute(19, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, SaveChangesAsync));
                         builder.AddAttribute(20, "class", "btn btn-primary float-right");
                         builder.AddAttribute(21, "style", "padding: 0.175rem 0.75rem;margin-top: 12px;");
                         builder.AddMarkupContent(22, "Save Changes\n                    ");
@@ -273,7 +273,7 @@ namespace QuariVio.Components
                     }
                 }
                 builder.OpenElement(23, "button");
-                builder.AddAttribute(24, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(DeletePressedAsync)));
+                builder.AddAttribute(24, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, DeletePressedAsync));
                 builder.AddAttribute(25, "class", "float-right");
                 builder.AddAttribute(26, "style", "border-width: 0px; background-color: transparent; margin: 10px;margin-top: 20px; color:#E74D4D");
                 builder.AddMarkupContent(27, "<i class=\"far fa-trash-alt\"></i>");
@@ -338,7 +338,7 @@ namespace QuariVio.Components
                 builder.AddComponentParameter(65, "IsEdit", true);
                 builder.AddComponentParameter(66, "Owners", Domain.Owners);
                 builder.AddComponentParameter(67, "TooltipText", "The groups and users that will get notifications about this domain");
-                builder.AddComponentParameter(68, "OwnersChanged", EventCallback.Factory.Create<bool>(this, new Action<bool>(OwnersChanged)));
+                builder.AddComponentParameter(68, "OwnersChanged", EventCallback.Factory.Create<bool>(this, OwnersChanged));
                 builder.CloseComponent();
                 builder.CloseElement();
                 builder.CloseElement();

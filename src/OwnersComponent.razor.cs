@@ -72,7 +72,7 @@ namespace QuariVio.Components
                 result = await _httpGraphService.SearchAllObjects(searchText);
             }
             var returnSubset = result.Where(x => x.FriendlyName.ToLower().Contains(searchText.ToLower())).ToList();
-            return await Task.FromResult(returnSubset);
+            return returnSubset;
         }
 
         protected async Task AddAADObjectOwnerAsync(AADObjectModel tempAADOwners)
@@ -140,7 +140,7 @@ namespace QuariVio.Components
                 builder.OpenComponent<BlazoredTypeahead<AADObjectModel, AADObjectModel>>(21);
                 builder.AddComponentParameter(22, "Placeholder", PlaceHolder);
                 builder.AddComponentParameter(23, "SearchMethod", new Func<string, Task<IEnumerable<AADObjectModel>>>(SearchGraphOwnersAsync));
-                builder.AddComponentParameter(24, "ValueChanged", EventCallback.Factory.Create<AADObjectModel>(this, new Func<AADObjectModel, Task>(AddAADObjectOwnerAsync)));
+                builder.AddComponentParameter(24, "ValueChanged", EventCallback.Factory.Create<AADObjectModel>(this, AddAADObjectOwnerAsync));
                 builder.AddComponentParameter(25, "ValueExpression", (Expression<Func<AADObjectModel>>)(() => _tempAADOwners));
                 builder.AddComponentParameter(26, "Value", _tempAADOwners);
                 builder.AddAttribute(27, "SelectedTemplate", (RenderFragment<AADObjectModel>)(selected => content =>
