@@ -18,7 +18,7 @@ namespace QuariVio.Components
         [Parameter]
         public string Title { get; set; }
 
-        protected Task OnCertSelected(string s)
+        protected Task OnOptionSelected(string s)
         {
             // DefaultValue is also overwritten so the next render shows the new pick. If the
             // parent re-renders with its own DefaultValue, the parent's value wins.
@@ -36,7 +36,7 @@ namespace QuariVio.Components
             builder.AddAttribute(3, "Style", "margin-top: 0;");
             // With Strict on, only values from the item list are shown as selected.
             builder.AddAttribute(4, "Strict", true);
-            builder.AddAttribute(5, "ValueChanged", EventCallback.Factory.Create<string>(this, OnCertSelected));
+            builder.AddAttribute(5, "ValueChanged", EventCallback.Factory.Create<string>(this, OnOptionSelected));
             builder.AddAttribute(6, "Value", DefaultValue);
             builder.AddAttribute(7, "Variant", Variant.Outlined);
             builder.AddAttribute(8, "Format", "F2");
