@@ -103,16 +103,10 @@ namespace QuariVio.Components
             if (DomainInfo?.Domains.Count > DomainInfo?.CertsIndex)
             {
                 // The callback receives DomainInfo itself, so the page count is recomputed from
-                // the same object after the await rather than from a returned value.
+                // the same object after the await rather than from a returned value. It is the
+                // same DomainInfo, so the picked page stays.
                 await GetMoreCerts.InvokeAsync(DomainInfo);
-                if (DomainInfo?.Certificates != null)
-                {
-                    _numberOfPages = Math.Max((DomainInfo?.Certificates?.Count + 9) / 10 ?? 1, 1);
-                }
-                else
-                {
-                    _numberOfPages = 1;
-                }
+                SetNumberOfCertPages();
             }
             // This flag chooses between the spinner button and the live "Get More Certificates"
             // button in RenderCertificates. It is cleared even when nothing was fetched.
